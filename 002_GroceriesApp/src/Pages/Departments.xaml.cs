@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using Maui.BindableProperty.Generator.Core;
 using System.Runtime;
 using CommunityToolkit.Maui.Converters;
-using CommunityToolkit.Maui.Extensions;
 using MauiIcons.Core;
 using MauiIcons.Material.Outlined;
 
