@@ -1,0 +1,9 @@
+namespace Groceries.App;
+
+public partial class AppShell : Shell
+{
+    public AppShell()
+    {
+        InitializeComponent();
+    }
+}
