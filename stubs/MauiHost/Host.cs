@@ -64,14 +64,14 @@ public class Host
     }
 
     /// <summary>
-    /// Waits until IsWorkingService has stayed idle a moment, since a load may start on a worker
-    /// thread after the scope that started it has ended.
+    /// Waits until IsWorkingService has stayed idle a moment with no work queued, since a load may
+    /// start on a worker thread after the scope that started it has ended.
     /// </summary>
     public void WaitIdle()
     {
         var deadline = DateTime.UtcNow.AddSeconds(10);
         for (var quiet = 0; quiet < 3 && DateTime.UtcNow < deadline; Thread.Sleep(20))
-            quiet = Working.IsWorking ? 0 : quiet + 1;
+            quiet = Working.IsWorking || ThreadPool.PendingWorkItemCount > 0 ? 0 : quiet + 1;
     }
 
     /// <summary>
@@ -105,7 +105,7 @@ public class Host
             case ("type", Entry entry):
                 entry.Text = text;
                 break;
-            case ("pick", Picker picker):
+            case ("pick", Picker picker) when picker.ItemsSource.Contains(text):
                 picker.SelectedItem = text;
                 break;
             case ("tap", Button button):

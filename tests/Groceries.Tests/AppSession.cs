@@ -34,6 +34,8 @@ public sealed class AppSession : IDisposable
 
     public List<JsonObject> Stored(string route) => BackEnd.GetFromJsonAsync<List<JsonObject>>(route).Result!;
 
+    public string[] StoredNames(string route) => Stored(route).Select(o => (string)o["name"]!).Order().ToArray();
+
     /// <summary>
     /// Starts the app, as its start does, and shows the tab.
     /// </summary>
