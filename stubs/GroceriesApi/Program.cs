@@ -30,6 +30,6 @@ public static class Program
             items[id] = item;
             return item;
         });
-        app.MapDelete($"/{route}/{{id}}", (string id) => items.TryRemove(id, out _) ? Results.Ok() : Results.NotFound());
+        app.MapDelete($"/{route}/{{id}}", (string id) => items.TryRemove(id, out _));
     }
 }
