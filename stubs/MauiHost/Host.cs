@@ -53,14 +53,16 @@ public class Host
     }
 
     /// <summary>
-    /// Shows the tab with this title, which creates its page and loads it.
+    /// Shows the tab with this title, which creates its page and loads it; false when there is none.
     /// </summary>
-    public void Select(string title)
+    public bool Select(string title)
     {
-        var section = Shell.CurrentItem.Items.First(o => o.Title == title);
+        var section = Shell.CurrentItem.Items.FirstOrDefault(o => o.Title == title);
+        if (section == null) return false;
         ((IShellItemController)Shell.CurrentItem).ProposeSection(section);
         ((IShellContentController)section.CurrentItem).GetOrCreateContent();
         WaitIdle();
+        return true;
     }
 
     /// <summary>
@@ -83,12 +85,7 @@ public class Host
         var words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return "";
         var rest = words.Length > 1 ? words[1] : "";
-        if (words[0] == "tab")
-        {
-            if (!Shell.CurrentItem.Items.Any(o => o.Title == rest)) return $"no tab {rest}\n";
-            Select(rest);
-            return Screen();
-        }
+        if (words[0] == "tab") return Select(rest) ? Screen() : $"no tab {rest}\n";
         Element scope = Page;
         if (rest.Split(' ', 2) is [var first, ..] && int.TryParse(first, out var row))
         {
