@@ -34,6 +34,11 @@ public sealed class AppSession : IDisposable
 
     public List<JsonObject> Stored(string route) => BackEnd.GetFromJsonAsync<List<JsonObject>>(route).Result!;
 
+    /// <summary>
+    /// How many toasts the app has shown.
+    /// </summary>
+    public int Toasts => Output.ToString().Split("[toast] ").Length - 1;
+
     public string[] StoredNames(string route) => Stored(route).Select(o => (string)o["name"]!).Order().ToArray();
 
     /// <summary>

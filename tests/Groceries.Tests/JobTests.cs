@@ -43,6 +43,15 @@ public class JobTests
 
         Assert.Equal(["1. Latticini | DeleteButton | EditButton"], Rows(host.Run("tap 2 DeleteButton")));
         Assert.Equal(["Latticini"], session.StoredNames("departments"));
+
+        session.Api.StopAsync().Wait();
+        host.Run("type NewNameEntry Pesce");
+        Assert.Contains("[Pesce]", host.Run("tap AddButton"));
+        Assert.Equal(["1. Latticini | DeleteButton | EditButton"], Rows(host.Run("tap 1 DeleteButton")));
+        host.Run("tap 1 EditButton");
+        Assert.Equal(["1. [Latticini] | SaveButton | CancelButton"], Rows(host.Run("tap 1 SaveButton")));
+        Assert.Equal(["1. [Latticini] | SaveButton | CancelButton"], Rows(host.Run("tap 1 CancelButton")));
+        Assert.Equal(4, session.Toasts);
     }
 
     [Fact]
@@ -60,6 +69,15 @@ public class JobTests
         var stored = Assert.Single(session.Stored("products"));
         Assert.Equal(("Yogurt", "Latticini", (string?)latticini["id"], true),
                      ((string?)stored["name"], (string?)stored["department"], (string?)stored["departmentId"], (bool?)stored["active"]));
+
+        session.Api.StopAsync().Wait();
+        host.Run("type NewNameEntry Latte");
+        Assert.Contains("[Latte]", host.Run("tap AddButton"));
+        Assert.Equal(["1. Yogurt | Latticini | DeleteButton | EditButton"], Rows(host.Run("tap 1 DeleteButton")));
+        host.Run("tap 1 EditButton");
+        Assert.Contains("SaveButton", Rows(host.Run("tap 1 SaveButton"))[0]);
+        Assert.Contains("SaveButton", Rows(host.Run("tap 1 CancelButton"))[0]);
+        Assert.Equal(4, session.Toasts);
     }
 
     [Fact]
@@ -110,6 +128,12 @@ public class JobTests
         Assert.EndsWith("AddButton\n", host.Run("tap CancelAddButton"));
         Assert.Equal(["Banane", "Mele", "Pane"], session.StoredNames("products"));
         Assert.All(session.Stored("products"), o => Assert.True((bool?)o["active"]));
+
+        session.Api.StopAsync().Wait();
+        host.Run("tap AddButton");
+        host.Run("type NewNameEntry Sale");
+        Assert.Equal(3, Rows(host.Run("tap ConfirmAddButton")).Length);
+        Assert.Equal(1, session.Toasts);
     }
 
     [Fact]
@@ -124,6 +148,10 @@ public class JobTests
         Assert.Equal([true, false], session.Stored("products").OrderBy(o => (string?)o["name"]).Select(o => (bool?)o["active"]));
         Assert.Equal(["1. Mele | Frutta", "2. Latte | Latticini"], Rows(host.Run("tap 2")));
         Assert.All(session.Stored("products"), o => Assert.True((bool?)o["active"]));
+
+        session.Api.StopAsync().Wait();
+        Assert.Equal(["1. Mele | Frutta", "2. Latte | Latticini"], Rows(host.Run("tap 1")));
+        Assert.Equal(1, session.Toasts);
     }
 
     [Fact]

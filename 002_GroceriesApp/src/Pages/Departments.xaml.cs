@@ -66,7 +66,7 @@ public partial class Departments : ContentPage
         }
         catch (Exception e)
         {
-            // Only load failures are reported; the message is shown to the user in Italian.
+            // The message is shown to the user in Italian.
             await NotificationHelper.ShowToast("Impossibile caricare i dati: " + e.Message);
         }
     }
@@ -93,21 +93,35 @@ public partial class Departments : ContentPage
         // existing match silently skips the add.
         if(this.Elements?.Any(o => o.Name.Equals(this.NewNameEntry.Text, StringComparison.InvariantCultureIgnoreCase)) == true) return;
 
-        var newElement = await this._storage.AddOrUpdateAsync(new () { Name = this.NewNameEntry.Text});
-        
-        // InsertElementAtPositionByOrder places the new item where OrderBy(Name) would put it, so
-        // the list stays sorted without a reload; items match by Id.
-        this.Elements.InsertElementAtPositionByOrder(newElement, (o) => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
-        this.NewNameEntry.Text = string.Empty;
-        this.NewNameEntry.Focus();
+        try
+        {
+            var newElement = await this._storage.AddOrUpdateAsync(new () { Name = this.NewNameEntry.Text});
+
+            // InsertElementAtPositionByOrder places the new item where OrderBy(Name) would put it,
+            // so the list stays sorted without a reload; items match by Id.
+            this.Elements.InsertElementAtPositionByOrder(newElement, (o) => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
+            this.NewNameEntry.Text = string.Empty;
+            this.NewNameEntry.Focus();
+        }
+        catch (Exception ex)
+        {
+            await NotificationHelper.ShowToast("Impossibile salvare i dati: " + ex.Message);
+        }
     }
     
     async void DeleteButton_Clicked(object sender, EventArgs e)
     {
         using var _ = this._isWorkingService.GetWorkingScope();
         var element = (sender as BindableObject).BindingContext as DepartmentModel;
-        await this._storage.DeleteAsync(element.Id);
-        this.Elements.Remove(element);
+        try
+        {
+            await this._storage.DeleteAsync(element.Id);
+            this.Elements.Remove(element);
+        }
+        catch (Exception ex)
+        {
+            await NotificationHelper.ShowToast("Impossibile eliminare i dati: " + ex.Message);
+        }
     }
 
     void EditButton_Clicked(object sender, EventArgs e)
@@ -123,12 +137,21 @@ public partial class Departments : ContentPage
         var element = (sender as BindableObject).BindingContext as DepartmentModel;
         element.Editing = false;
 
-        await this._storage.AddOrUpdateAsync(element);
+        try
+        {
+            await this._storage.AddOrUpdateAsync(element);
 
-        // The renamed item is removed and reinserted because a new name can change its sorted
-        // position; the same instance is put back.
-        this.Elements.Remove(element);
-        this.Elements.InsertElementAtPositionByOrder(element, (o) => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
+            // The renamed item is removed and reinserted because a new name can change its sorted
+            // position; the same instance is put back.
+            this.Elements.Remove(element);
+            this.Elements.InsertElementAtPositionByOrder(element, (o) => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
+        }
+        catch (Exception ex)
+        {
+            // The edit stays open, so it can be saved again or cancelled.
+            element.Editing = true;
+            await NotificationHelper.ShowToast("Impossibile salvare i dati: " + ex.Message);
+        }
     }
     
     async void CancelButton_Clicked(object sender, EventArgs e)
@@ -139,9 +162,17 @@ public partial class Departments : ContentPage
 
         // Cancel discards the inline edit by refetching the stored record, since the TwoWay
         // binding has already written typed text into Name.
-        var originalElement = await this._storage.SingleAsync(element.Id);
+        try
+        {
+            var originalElement = await this._storage.SingleAsync(element.Id);
 
-        element.Name = originalElement.Name;
+            element.Name = originalElement.Name;
+        }
+        catch (Exception ex)
+        {
+            element.Editing = true;
+            await NotificationHelper.ShowToast("Impossibile caricare i dati: " + ex.Message);
+        }
     }
     
     void PageTitle_ReloadRequest(object sender, EventArgs e)

@@ -122,26 +122,40 @@ public partial class Products
         if (Elements.Any(o => o.Name.Equals(NewNameEntry.Text, StringComparison.InvariantCultureIgnoreCase))) return;
         // No picked department gives a null name and, in turn, a null DepartmentId.
         var departmentName = Convert.ToString(NewDepartmentPicker.SelectedItem);
-        var product = await _storage.AddOrUpdateAsync(new ProductModel
+        try
         {
-            Name = NewNameEntry.Text,
-            Active = true,
-            Department = departmentName,
-            DepartmentId = ResolveDepartmentId(departmentName)
-        });
-        // The item returned by storage is inserted rather than the one sent, so it carries
-        // whatever Id storage assigned.
-        Elements.InsertElementAtPositionByOrder(product, o => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
-        NewNameEntry.Text = string.Empty;
-        NewNameEntry.Focus();
+            var product = await _storage.AddOrUpdateAsync(new ProductModel
+            {
+                Name = NewNameEntry.Text,
+                Active = true,
+                Department = departmentName,
+                DepartmentId = ResolveDepartmentId(departmentName)
+            });
+            // The item returned by storage is inserted rather than the one sent, so it carries
+            // whatever Id storage assigned.
+            Elements.InsertElementAtPositionByOrder(product, o => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
+            NewNameEntry.Text = string.Empty;
+            NewNameEntry.Focus();
+        }
+        catch (Exception ex)
+        {
+            await NotificationHelper.ShowToast($"Impossibile salvare i dati: {ex.Message}");
+        }
     }
 
     private async void DeleteButton_Clicked(object sender, EventArgs e)
     {
         using var _ = _isWorkingService.GetWorkingScope();
         var element = (sender as Button)!.BindingContext as ProductModel;
-        await _storage.DeleteAsync(element!.Id);
-        Elements.Remove(element);
+        try
+        {
+            await _storage.DeleteAsync(element!.Id);
+            Elements.Remove(element);
+        }
+        catch (Exception ex)
+        {
+            await NotificationHelper.ShowToast($"Impossibile eliminare i dati: {ex.Message}");
+        }
     }
 
     private void EditButton_Clicked(object sender, EventArgs e)
@@ -158,11 +172,20 @@ public partial class Products
         element!.Editing = false;
         // The Id is resolved again because the picker binding changes only the Department name.
         element.DepartmentId = ResolveDepartmentId(element.Department);
-        await _storage.AddOrUpdateAsync(element);
-        // Removed and re-inserted because a renamed product may belong at a different sorted
-        // position.
-        Elements.Remove(element);
-        Elements.InsertElementAtPositionByOrder(element, o => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
+        try
+        {
+            await _storage.AddOrUpdateAsync(element);
+            // Removed and re-inserted because a renamed product may belong at a different sorted
+            // position.
+            Elements.Remove(element);
+            Elements.InsertElementAtPositionByOrder(element, o => o.OrderBy(a => a.Name), (a, b) => a.Id == b.Id);
+        }
+        catch (Exception ex)
+        {
+            // The edit stays open, so it can be saved again or cancelled.
+            element.Editing = true;
+            await NotificationHelper.ShowToast($"Impossibile salvare i dati: {ex.Message}");
+        }
     }
 
     private async void CancelButton_Clicked(object sender, EventArgs e)
@@ -172,10 +195,18 @@ public partial class Products
         element!.Editing = false;
         // Edits were written straight into the bound item, so the stored copy is reloaded to undo
         // them.
-        var targetElement = await _storage.SingleAsync(element.Id);
-        element.Name = targetElement.Name;
-        element.Department = targetElement.Department;
-        element.DepartmentId = targetElement.DepartmentId;
+        try
+        {
+            var targetElement = await _storage.SingleAsync(element.Id);
+            element.Name = targetElement.Name;
+            element.Department = targetElement.Department;
+            element.DepartmentId = targetElement.DepartmentId;
+        }
+        catch (Exception ex)
+        {
+            element.Editing = true;
+            await NotificationHelper.ShowToast($"Impossibile caricare i dati: {ex.Message}");
+        }
     }
 
     private void PageTitle_ReloadRequest(object sender, EventArgs e)

@@ -104,16 +104,25 @@ public partial class ShoppingList : ContentPage
 
         var element = (sender as BindableObject)?.BindingContext as ProductModel;
         element.Active = !element.Active;
-        await _storage.AddOrUpdateAsync(element);
-        // Removing and reinserting moves the item to the position its new Active state sorts into,
-        // so a done item drops below the active ones.
-        Elements.Remove(element);
-        // The equality delegate compares by Id, so an item is matched by identity, not by
-        // reference.
-        Elements.InsertElementAtPositionByOrder(element,
-                                                o => o.OrderByDescending(a => a.Active)
-                                                      .ThenBy(b => b.Active ? b.Department : b.Name)
-                                                      .ThenBy(d => d.Name), (a, b) => a.Id == b.Id);
+        try
+        {
+            await _storage.AddOrUpdateAsync(element);
+            // Removing and reinserting moves the item to the position its new Active state sorts
+            // into, so a done item drops below the active ones.
+            Elements.Remove(element);
+            // The equality delegate compares by Id, so an item is matched by identity, not by
+            // reference.
+            Elements.InsertElementAtPositionByOrder(element,
+                                                    o => o.OrderByDescending(a => a.Active)
+                                                          .ThenBy(b => b.Active ? b.Department : b.Name)
+                                                          .ThenBy(d => d.Name), (a, b) => a.Id == b.Id);
+        }
+        catch (Exception ex)
+        {
+            // The item was not stored, so it keeps the state it had.
+            element.Active = !element.Active;
+            await NotificationHelper.ShowToast("Impossibile salvare i dati: " + ex.Message);
+        }
     }
 
     #region Add
@@ -155,21 +164,28 @@ public partial class ShoppingList : ContentPage
         if (Elements.Any(o => o.Name.Equals(NewNameEntry.Text, StringComparison.InvariantCultureIgnoreCase))) return;
 
         var departmentName = Convert.ToString(NewDepartmentPicker.SelectedItem);
-        var newProduct = await _storage.AddOrUpdateAsync(new ProductModel()
-                                                         {
-                                                             Name = NewNameEntry.Text,
-                                                             Active = true,
-                                                             Department = departmentName,
-                                                             DepartmentId = _departmentModels.FirstOrDefault(o => o.Name == departmentName)?.Id
-                                                         });
+        try
+        {
+            var newProduct = await _storage.AddOrUpdateAsync(new ProductModel()
+                                                             {
+                                                                 Name = NewNameEntry.Text,
+                                                                 Active = true,
+                                                                 Department = departmentName,
+                                                                 DepartmentId = _departmentModels.FirstOrDefault(o => o.Name == departmentName)?.Id
+                                                             });
 
-        Elements.InsertElementAtPositionByOrder(newProduct,
-                                                o => o.OrderByDescending(a => a.Active)
-                                                      .ThenBy(b => b.Active ? b.Department : b.Name)
-                                                      .ThenBy(d => d.Name), (a, b) => a.Id == b.Id);
-        NewNameEntry.Text = string.Empty;
-        // Focus returns to the entry so several items can be typed in a row.
-        NewNameEntry.Focus();
+            Elements.InsertElementAtPositionByOrder(newProduct,
+                                                    o => o.OrderByDescending(a => a.Active)
+                                                          .ThenBy(b => b.Active ? b.Department : b.Name)
+                                                          .ThenBy(d => d.Name), (a, b) => a.Id == b.Id);
+            NewNameEntry.Text = string.Empty;
+            // Focus returns to the entry so several items can be typed in a row.
+            NewNameEntry.Focus();
+        }
+        catch (Exception e)
+        {
+            await NotificationHelper.ShowToast("Impossibile salvare i dati: " + e.Message);
+        }
     }
     #endregion
 }
