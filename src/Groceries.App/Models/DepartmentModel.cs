@@ -6,15 +6,15 @@ namespace Groceries.App.Models;
 
 public partial class DepartmentModel : ObservableObject
 {
-    /// <summary>
-    /// Editing is view-only state, so both serializers skip it.
-    /// </summary>
     public string? Id { get; set; }
     [ObservableProperty]
     string name;
 
     bool _editing = false;
 
+    /// <summary>
+    /// Editing is view-only state, so both serializers skip it.
+    /// </summary>
     [IgnoreDataMember]
     [JsonIgnore]
     public bool Editing

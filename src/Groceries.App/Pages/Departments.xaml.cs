@@ -35,7 +35,7 @@ public partial class Departments : ContentPage
         this.InitializeComponent();
         this._storage = storage;
         this._isWorkingService = isWorkingService;
-        var icon = new MauiIcon();
+        new MauiIcon();
         this.RefreshAction = () =>
         {
             using var _ = this._isWorkingService.GetWorkingScope();
@@ -177,10 +177,8 @@ public partial class Departments : ContentPage
     
     void PageTitle_ReloadRequest(object sender, EventArgs e)
     {
-        {
-            using var _ = this._isWorkingService.GetWorkingScope();
-            this.LoadElements();
-        };
+        using var _ = this._isWorkingService.GetWorkingScope();
+        this.LoadElements();
     }
     
 }
